@@ -1,0 +1,13 @@
+namespace TelmeRo.Messages
+{
+    public class SampleSizeData
+    {
+        private int _sampleSize;
+
+        public int SampleSize
+        {
+            get { return _sampleSize; }
+            set { _sampleSize = value > 0 ? value : 50; }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace TelmeRo.Messages
+{
+    public sealed class SensorDataMessage : ValueChangedMessage<SensorData>
+    {
+        public SensorDataMessage(SensorData value) : base(value)
+        {
+        }
+    }
+}

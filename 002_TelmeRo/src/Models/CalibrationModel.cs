@@ -1,0 +1,67 @@
+using System;
+
+namespace TelmeRo.Models
+{
+    public class CalibrationModel
+    {
+        private double _calSlope_Pa;
+        private double _apparatusVolume_grH2O;
+
+        public double CalSlope_Pa
+        {
+            get => _calSlope_Pa;
+        }
+
+        public double ApparatusVolume_grH2O 
+        {
+            get => _apparatusVolume_grH2O;
+        }
+
+        public double ZeroPressureSignal_VpV { get; set; }
+        public double Case1PressureSignal_VpV { get; set; }
+        public double Case2PressureSignal_VpV { get; set; }
+
+
+        public CalibrationModel()
+        {
+            _calSlope_Pa = 118000.0;
+            _apparatusVolume_grH2O = 41.0;
+        }
+
+        public bool ComputeCalibrationParameters(
+            double v1_grH2O, double v2_grH2O, 
+            double s0_VpV, double s1_VpV, double s2_VpV, 
+            double atmosphericPressure_Pa)
+        {
+            double dS                   = s1_VpV - s2_VpV;
+            double dV                   = (v1_grH2O - v2_grH2O) * (s0_VpV - s1_VpV) * (s0_VpV - s2_VpV);
+            
+
+            if (atmosphericPressure_Pa <= 0.0 || Math.Abs(dS) < 1e-9 || Math.Abs(dV) < 1e-09)
+            {
+                return false;
+            }
+
+            double apparatusVolume_grH20 = (v1_grH2O * (s0_VpV - s1_VpV) - v2_grH2O * (s0_VpV - s2_VpV)) / dS;
+            double calSlope_Pa           = -(60.7 * atmosphericPressure_Pa * dS ) / dV;
+
+            if (double.IsNaN(apparatusVolume_grH20) || double.IsInfinity(apparatusVolume_grH20) ||
+                double.IsNaN(calSlope_Pa) || double.IsInfinity(calSlope_Pa))
+            {
+                return false;
+            }
+
+            bool isApparatusVolumeInRange = apparatusVolume_grH20 >= 30 && apparatusVolume_grH20 <= 60;
+            bool isCalSlopeInRange = calSlope_Pa >= 90000.0 && calSlope_Pa <= 150000.0;
+            bool isCalibrationOK = isApparatusVolumeInRange && isCalSlopeInRange;
+       
+            if (isCalibrationOK)
+            { 
+                _apparatusVolume_grH2O = apparatusVolume_grH20;
+                _calSlope_Pa = calSlope_Pa;
+            }
+            
+            return isCalibrationOK;
+        }
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+
+namespace TelmeRo.Configuration
+{
+    public class ConfigurationChangedEventArgs : EventArgs
+    {
+        public object Value { get; }
+        public string Name { get; }
+
+        public ConfigurationChangedEventArgs(string name, object value)
+        {
+            Value = value;
+            Name = name;
+        }
+    }
+
+    public class CalibrationData
+    {
+        public double caseVolume1FileDataGrH2o { get; set; }
+        public double caseVolume2FileDataGrH2o { get; set; }
+        public double ApparatusVolume1FileDataGrH2o { get; set; }
+        public double ApparatusVolume2FileDataGrH2o { get; set; }
+        public double Sensor1SlopeFileDataKpa { get; set; }
+        public double Sensor2SlopeFileDataKpa { get; set; }
+
+        public CalibrationData()
+        {
+            Reset();
+        }
+
+        public void Reset()
+        {
+            caseVolume1FileDataGrH2o = 30;
+            caseVolume2FileDataGrH2o = 55;
+            ApparatusVolume1FileDataGrH2o = 41;
+            ApparatusVolume2FileDataGrH2o = 41;
+            Sensor1SlopeFileDataKpa = 118;
+            Sensor2SlopeFileDataKpa = 118;
+        }
+    }
+
+    public class CalibrationConfiguration : ICalibrationionManager
+    {
+        CalibrationReaderWriter _calReaderWriter;
+
+        public CalibrationData calData;
+
+        public event EventHandler<ConfigurationChangedEventArgs> ConfigurationChanged;
+
+        public double CaseVolumes1_grH2O
+        {
+            get { return calData.caseVolume1FileDataGrH2o; }
+            set
+            {
+                calData.caseVolume1FileDataGrH2o = value;
+                _calReaderWriter.WriteCalibrationData(calData);
+            }
+        }
+
+        public double CaseVolumes2_grH2O
+        {
+            get { return calData.caseVolume2FileDataGrH2o; }
+            set
+            {
+                calData.caseVolume2FileDataGrH2o = value;
+                _calReaderWriter.WriteCalibrationData(calData);
+            }
+        }
+
+        public double ApparatusVolume1_grH2O
+        {
+            get { return calData.ApparatusVolume1FileDataGrH2o; }
+            set
+            {
+                calData.ApparatusVolume1FileDataGrH2o = value;
+                _calReaderWriter.WriteCalibrationData(calData);
+            }
+        }
+
+        public double ApparatusVolume2_grH2O
+        {
+            get { return calData.ApparatusVolume2FileDataGrH2o; }
+            set
+            {
+                calData.ApparatusVolume2FileDataGrH2o = value;
+                _calReaderWriter.WriteCalibrationData(calData);
+            }
+        }
+
+        public double Sensor1Slope_kPa
+        {
+            get { return calData.Sensor1SlopeFileDataKpa; }
+            set
+            {
+                calData.Sensor1SlopeFileDataKpa = value;
+                _calReaderWriter.WriteCalibrationData(calData);
+            }
+        }
+
+        public double Sensor2Slope_kPa
+        {
+            get { return calData.Sensor2SlopeFileDataKpa; }
+            set
+            {
+                calData.Sensor2SlopeFileDataKpa = value;
+                _calReaderWriter.WriteCalibrationData(calData);
+            }
+        }
+
+        public CalibrationConfiguration()
+        {
+            // Create and load calibration reader/writer
+
+            _calReaderWriter = new CalibrationReaderWriter();
+
+            try
+            {
+                calData = _calReaderWriter?.Calibration;
+                if (calData == null)
+                {
+                    throw new NullReferenceException("Calibration reader not instantiated.");
+                }
+            }
+            catch (Exception e)
+            {
+            }
+        }
+
+        protected virtual void OnConfigurationChanged(string name, object value, bool shouldSerialize = false)
+        {
+            ConfigurationChangedEventArgs e = new ConfigurationChangedEventArgs(name, value);
+
+            ConfigurationChanged?.Invoke(this, e);
+            if (shouldSerialize)
+            {
+                _calReaderWriter.WriteCalibrationData(calData);
+            }
+        }
+    }
+}

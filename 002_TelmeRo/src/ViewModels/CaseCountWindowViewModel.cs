@@ -1,0 +1,39 @@
+using System;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
+using TelmeRo.Models;
+using TelmeRo.CaseCount;
+using TelmeRo.Messages;
+
+namespace TelmeRo.ViewModels
+{
+    public class CaseCountWindowViewModel : ObservableRecipient
+    {
+        private const int NUM_REPS = 3;
+        private const int NUM_CASES = 2;
+
+        public CaseCountText CaseCountText { get; set; }
+
+        public CaseCountWindowViewModel()
+        {           
+            CaseCountText = new CaseCountText();
+        }
+
+        public void SendCaseCountMessage()
+        {
+            SampleSizeData data = new SampleSizeData() { SampleSize = CaseCountText.CaseCount };
+            SampleSizeMessage message = new SampleSizeMessage(data);
+            Messenger.Send(message);
+        }
+        public void ActivateStatusMessageEvent()
+        {
+            try
+            {
+                CaseCountText.ActivateStatusMessageEvent();
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
