@@ -1,8 +1,6 @@
-using TelmeRo.Exceptions;
 using TelmeRo.Services;
 using Configuration = TelmeRo.Configuration;
 using TelmeRo.Models;
-using TelmeRo.CaseVolume;
 using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace TelmeRo.ViewModels

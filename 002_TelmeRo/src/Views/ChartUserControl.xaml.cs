@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace TelmeRo.Views
+{
+    public partial class ChartUserControl : UserControl
+    {
+        public ChartUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

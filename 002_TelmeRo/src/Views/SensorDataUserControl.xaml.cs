@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace TelmeRo.Views
+{
+    public partial class SensorDataUserControl : UserControl
+    {
+        public SensorDataUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

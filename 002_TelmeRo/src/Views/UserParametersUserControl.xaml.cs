@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace TelmeRo.Views
+{
+    public partial class UserParametersUserControl : UserControl
+    {
+        public UserParametersUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
