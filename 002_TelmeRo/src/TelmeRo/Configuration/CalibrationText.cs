@@ -145,14 +145,14 @@ namespace TelmeRo.Configuration
                 {
                     _caseVolume1DataString_grH2O = value;
                     _calConfig.CaseVolumes1_grH2O = valueData;
-                    OnPropertyChanged("CaseVolumes1_grH2O");
+                    OnPropertyChanged("CaseVolume1DataText_grH2O");
                 }
                 else
                 {
                     // If value is unreadable or out of bounds just set to default
                     _caseVolume1DataString_grH2O = "";
                     _calConfig.CaseVolumes1_grH2O = 10.0;
-                    OnPropertyChanged("CaseVolumes1_grH2O");
+                    OnPropertyChanged("CaseVolume1DataText_grH2O");
                 }
             }
         }
@@ -170,14 +170,14 @@ namespace TelmeRo.Configuration
                 {
                     _caseVolume2DataString_grH2O = value;
                     _calConfig.CaseVolumes2_grH2O = valueData;
-                    OnPropertyChanged("CaseVolumes2_grH2O");
+                    OnPropertyChanged("CaseVolume2DataText_grH2O");
                 }
                 else
                 {
                     // If value is unreadable or out of bounds just set to default
                     _caseVolume2DataString_grH2O = "";
                     _calConfig.CaseVolumes2_grH2O = 10.0;
-                    OnPropertyChanged("CaseVolumes2_grH2O");
+                    OnPropertyChanged("CaseVolume2DataText_grH2O");
                 }
             }
         }
