@@ -19,6 +19,7 @@ namespace OxyPlot.Wpf
 
         private readonly Image _image = new() { Stretch = System.Windows.Media.Stretch.Fill };
         private PlotModel _actualModel;
+        private int _isDrawQueued;
 
         public PlotView()
         {
@@ -37,9 +38,17 @@ namespace OxyPlot.Wpf
         public IController ActualController => null;
         public OxyRect ClientArea => new(0, 0, ActualWidth, ActualHeight);
 
+        // Readings invalidate the chart many times a second: while a draw is queued, it draws them all
         public void InvalidatePlot(bool updateData = true)
         {
-            Dispatcher.InvokeAsync(Draw);
+            if (Interlocked.Exchange(ref _isDrawQueued, 1) == 0)
+            {
+                Dispatcher.InvokeAsync(() =>
+                {
+                    Volatile.Write(ref _isDrawQueued, 0);
+                    Draw();
+                });
+            }
         }
 
         public void HideTracker()
