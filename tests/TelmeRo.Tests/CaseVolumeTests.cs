@@ -94,6 +94,17 @@ namespace TelmeRo.Tests
         }
 
         [Fact]
+        public void UndoLastBeforeTheFirstStartLeavesAnEmptySeries()
+        {
+            var caseVolumeModel = new CaseVolumeModel();
+
+            caseVolumeModel.UndoLast();
+
+            Assert.Empty(caseVolumeModel.CaseVolumeDataList);
+            Assert.Equal((0.0, 0.0), (caseVolumeModel.CaseVolume_grH2O, caseVolumeModel.Mean_grH2O));
+        }
+
+        [Fact]
         public void CaseVolumeDataTextColoursAndLabelsTheCurrentRowByStatus()
         {
             var caseVolumeDataText = new CaseVolumeDataText { CurrentDataIndex = 2 };

@@ -29,7 +29,7 @@ namespace TelmeRo.Models
 
         public CaseVolumeModel()
         {
-
+            CaseVolumeDataList = new List<double>();
         }
 
         public void SetCalibrationConfiguration(CalibrationConfiguration calibrationConfiguration)
