@@ -1063,6 +1063,7 @@ namespace MatrixLibraryDotNet
                             dotProduct += vector[i, 0] * vec[i, 0];
                         }
                     }
+                    vector = new Matrix(1, 1, dotProduct);
                 }
                 else if (opt.CompareTo("Cross") == 0)
                 {
@@ -1296,12 +1297,12 @@ namespace MatrixLibraryDotNet
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(nrows, ncols);
         }
 
         public override bool Equals(object B)
         {
-            return EqualsMe((Matrix)B);
+            return B is Matrix M && EqualsMe(M);
         }
 
         public bool EqualsMe(Matrix B)

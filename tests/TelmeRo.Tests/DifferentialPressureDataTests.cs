@@ -1,3 +1,4 @@
+using MatrixLibraryDotNet;
 using TelmeRo.Models;
 using Xunit;
 
@@ -18,6 +19,16 @@ namespace TelmeRo.Tests
             differentialPressureData.ComputeDataVectorSlope();
 
             Assert.Equal(-2.5, differentialPressureData.DifferentialPressureVectorSlope, 1e-9);
+        }
+
+        [Fact]
+        public void MatrixVectorMultiplyDotGivesTheDotProductOfTwoColumns()
+        {
+            var column = new Matrix(new[] { 1.0, 2.0, 3.0 }, 3, 1);
+
+            var dotProduct = column.vectorMultiply(new Matrix(new[] { 4.0, 5.0, 6.0 }, 3, 1), "Dot");
+
+            Assert.Equal((1, 1, 32.0), (dotProduct.nrows, dotProduct.ncols, dotProduct[0, 0]));
         }
 
         [Theory]
