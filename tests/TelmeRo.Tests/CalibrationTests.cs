@@ -65,5 +65,27 @@ namespace TelmeRo.Tests
             var readBack = new CalibrationConfiguration();
             Assert.Equal((123.5, 44.25, 41.0), (readBack.Sensor1Slope_kPa, readBack.ApparatusVolume2_grH2O, readBack.ApparatusVolume1_grH2O));
         }
+
+        [Fact]
+        public void CalibrationFileThatCannotBeReadGivesTheDefaultsAndOneThatCannotBeWrittenSaysSo()
+        {
+            using var calibrationFile = new SavedSettingsFiles(SavedSettingsFiles.CalibrationFile);
+            File.WriteAllText(SavedSettingsFiles.CalibrationFile, "");
+
+            Assert.Equal(41.0, new CalibrationConfiguration().ApparatusVolume1_grH2O);
+
+            File.Delete(SavedSettingsFiles.CalibrationFile);
+            Directory.CreateDirectory(SavedSettingsFiles.CalibrationFile);
+            try
+            {
+                var calibrationConfiguration = new CalibrationConfiguration();
+                Assert.Equal(118.0, calibrationConfiguration.Sensor1Slope_kPa);
+                Assert.Throws<UnauthorizedAccessException>(() => calibrationConfiguration.Sensor1Slope_kPa = 123.5);
+            }
+            finally
+            {
+                Directory.Delete(SavedSettingsFiles.CalibrationFile);
+            }
+        }
     }
 }

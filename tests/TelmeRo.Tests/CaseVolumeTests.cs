@@ -116,10 +116,10 @@ namespace TelmeRo.Tests
                 Assert.Equal(status, caseVolumeDataText.CaseVolumeDataTextCollection[2]);
             }
 
-            // The last row is left for the rows added after it
+            // The last row too
             caseVolumeDataText.CurrentDataIndex = caseVolumeDataText.MaxDataCount - 1;
             WeakReferenceMessenger.Default.Send(new StatusMessages("Go"));
-            Assert.Equal("---", caseVolumeDataText.CaseVolumeDataTextCollection[caseVolumeDataText.MaxDataCount - 1]);
+            Assert.Equal("Go", caseVolumeDataText.CaseVolumeDataTextCollection[caseVolumeDataText.MaxDataCount - 1]);
         }
 
         [Fact]

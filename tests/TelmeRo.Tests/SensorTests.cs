@@ -27,7 +27,7 @@ namespace TelmeRo.Tests
         }
 
         [Fact]
-        public void VoltageRatioSensorHandsOnTheFilteredRatiosOfItsPort()
+        public void VoltageRatioSensorHandsOnTheFilteredRatiosOfItsPortAndZeroOnDetach()
         {
             var readings = new List<(double VoltageRatio, int Port)>();
             using var sent = new Received<SensorDataMessage>();
@@ -42,15 +42,16 @@ namespace TelmeRo.Tests
             Device.SetVoltageRatio(1, 0.02);
             Device.SetVoltageRatio(1, 0.04);
             Device.SetVoltageRatio(2, 0.5);
-            sensor.Close();
             Device.Detach(ChannelClass.VoltageRatioInput, 1);
             Device.Detach(ChannelClass.VoltageRatioInput, 2);
 
-            Assert.Equal(2, readings.Count);
+            // The detach hands on a zero reading for its own port
+            Assert.Equal(3, readings.Count);
             Assert.All(readings, reading => Assert.Equal(1, reading.Port));
             Assert.Equal(0.02, readings[0].VoltageRatio, 1e-7);
             Assert.InRange(readings[1].VoltageRatio, 0.02001, 0.03);
-            Assert.Equal(readings, sent.Messages.Select(message => (message.Value.VoltageRatio, message.Value.Port)));
+            Assert.Equal(0.0, readings[2].VoltageRatio);
+            Assert.Equal(readings.Take(2), sent.Messages.Select(message => (message.Value.VoltageRatio, message.Value.Port)));
         }
 
         [Fact]

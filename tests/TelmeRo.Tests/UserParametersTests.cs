@@ -12,7 +12,7 @@ namespace TelmeRo.Tests
             SavedSettingsFiles.ListFile("Conditions.txt"), SavedSettingsFiles.ListFile("Primers.txt"));
 
         [Fact]
-        public void UpdateSampleSizeSendsTheTypedSize()
+        public void UpdateSampleSizeSendsTheTypedSizeOrTheDefault()
         {
             using var lists = SaveLists();
             var viewModel = new UserParametersViewModel();
@@ -21,7 +21,11 @@ namespace TelmeRo.Tests
             viewModel.UserParametersText.SampleSizeText = "25";
             viewModel.UpdateSampleSize();
 
-            Assert.Equal(25, sent.Messages.Single().Value.SampleSize);
+            // Text that is no number sends the default size
+            viewModel.UserParametersText.SampleSizeText = "twenty";
+            viewModel.UpdateSampleSize();
+
+            Assert.Equal(new[] { 25, UserParametersViewModel.DEFAULT_SAMPLE_SIZE }, sent.Messages.Select(message => message.Value.SampleSize));
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace TelmeRo.ViewModels
             SampleSizeMessage message = new (
                 new()
                 {
-                    SampleSize = System.Convert.ToInt32(this._userParametersText.SampleSizeText)
+                    SampleSize = int.TryParse(this._userParametersText.SampleSizeText, out int sampleSize) ? sampleSize : DEFAULT_SAMPLE_SIZE
                 }
             );
             this.Messenger.Send(message);

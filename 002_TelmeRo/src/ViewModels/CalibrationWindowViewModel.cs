@@ -141,13 +141,24 @@ namespace TelmeRo.ViewModels
                                                                                                      SensorDataModel.AbsolutePressure_Pa) ;
                 CalibrationText._CalibrationSuccess &= _sensor2CalibrationModel.ComputeCalibrationParameters(CalibrationConfiguration.CaseVolumes1_grH2O, CalibrationConfiguration.CaseVolumes2_grH2O, 
                                                                                                        _sensor2CalibrationModel.ZeroPressureSignal_VpV, _sensor2CalibrationModel.Case1PressureSignal_VpV, _sensor2CalibrationModel.Case2PressureSignal_VpV, SensorDataModel.AbsolutePressure_Pa);
-                _caseVolumeModel.ApparatusVolume_m3 = 6.489084718606048e-08 * (_sensor1CalibrationModel.ApparatusVolume_grH2O + _sensor2CalibrationModel.ApparatusVolume_grH2O) / 2.0;
+                if (CalibrationText._CalibrationSuccess)
+                {
+                    try
+                    {
+                        _caseVolumeModel.ApparatusVolume_m3 = 6.489084718606048e-08 * (_sensor1CalibrationModel.ApparatusVolume_grH2O + _sensor2CalibrationModel.ApparatusVolume_grH2O) / 2.0;
 
-                CalibrationText.ApparatusVolume1Text_grH2O = string.Format("{0:0.00}", _sensor1CalibrationModel.ApparatusVolume_grH2O);
-                CalibrationText.ApparatusVolume2Text_grH2O = string.Format("{0:0.00}", _sensor2CalibrationModel.ApparatusVolume_grH2O);
+                        CalibrationText.ApparatusVolume1Text_grH2O = string.Format("{0:0.00}", _sensor1CalibrationModel.ApparatusVolume_grH2O);
+                        CalibrationText.ApparatusVolume2Text_grH2O = string.Format("{0:0.00}", _sensor2CalibrationModel.ApparatusVolume_grH2O);
 
-                CalibrationText.Sensor1SlopeText_kPa = string.Format("{0:0.000}", (_sensor1CalibrationModel.CalSlope_Pa * 0.001));
-                CalibrationText.Sensor2SlopeText_kPa = string.Format("{0:0.000}", (_sensor2CalibrationModel.CalSlope_Pa * 0.001));
+                        CalibrationText.Sensor1SlopeText_kPa = string.Format("{0:0.000}", (_sensor1CalibrationModel.CalSlope_Pa * 0.001));
+                        CalibrationText.Sensor2SlopeText_kPa = string.Format("{0:0.000}", (_sensor2CalibrationModel.CalSlope_Pa * 0.001));
+                    }
+                    catch (Exception)
+                    {
+                        // The calibration file could not be written: it keeps the old values
+                        CalibrationText._CalibrationSuccess = false;
+                    }
+                }
 
                 CalibrationText._CalibrationComplete = true;
 

@@ -186,7 +186,7 @@ namespace TelmeRo.ViewModels
 
         public void ReceiveStatusMessage(StatusMessages message)
         {
-            if (CurrentDataIndex < (MaxDataCount - 1))
+            if (CurrentDataIndex < MaxDataCount)
             {
                 if (string.Compare(message.Message.Text, "Go") == 0)
                 {

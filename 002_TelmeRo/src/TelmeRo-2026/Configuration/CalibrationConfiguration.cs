@@ -123,6 +123,7 @@ namespace TelmeRo.Configuration
             }
             catch (Exception e)
             {
+                calData = new CalibrationData();
             }
         }
 

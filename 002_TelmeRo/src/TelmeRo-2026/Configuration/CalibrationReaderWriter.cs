@@ -29,21 +29,13 @@ namespace TelmeRo.Configuration
 
         public void WriteCalibrationData(CalibrationData calData)
         {
-            try
+            if (!Directory.Exists(commonApplicationDataFolder))
             {
-                if (!Directory.Exists(commonApplicationDataFolder))
-                {
-                    Directory.CreateDirectory(commonApplicationDataFolder);
-                }
-
-                string yamlFilePath = Path.Combine(commonApplicationDataFolder, configFileName);
-                YamlSerializer.WriteYaml(calData, yamlFilePath);
-
+                Directory.CreateDirectory(commonApplicationDataFolder);
             }
-            catch (Exception ex)
-            {
 
-            }
+            string yamlFilePath = Path.Combine(commonApplicationDataFolder, configFileName);
+            YamlSerializer.WriteYaml(calData, yamlFilePath);
         }
 
         private CalibrationData loadCalibration()

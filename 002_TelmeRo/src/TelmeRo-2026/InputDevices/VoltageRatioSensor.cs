@@ -90,7 +90,7 @@ namespace TelmeRo.InputDevices
             try
             {
                 _voltageRatio = 0;
-                Handler?.Invoke(0, 0);
+                Handler?.Invoke(0, voltageRatioInput.HubPort);
                 voltageRatioInput.Close();
             }
             catch (PhidgetException ex)

@@ -50,12 +50,21 @@ namespace TelmeRo.Configuration
 
         public void UpdateDisplayAndFileData()
         {
-            CaseVolume1DataText_grH2O = string.Format("{0:0.00}", _calConfig?.calData.caseVolume1FileDataGrH2o);
-            CaseVolume2DataText_grH2O = string.Format("{0:0.00}", _calConfig?.calData.caseVolume2FileDataGrH2o);
-            ApparatusVolume1Text_grH2O = string.Format("{0:0.00}", _calConfig?.calData.ApparatusVolume1FileDataGrH2o);
-            ApparatusVolume2Text_grH2O = string.Format("{0:0.00}", _calConfig?.calData.ApparatusVolume2FileDataGrH2o);
-            Sensor1SlopeText_kPa = string.Format("{0:0.000}", _calConfig?.calData.Sensor1SlopeFileDataKpa);
-            Sensor2SlopeText_kPa = string.Format("{0:0.000}", _calConfig?.calData.Sensor2SlopeFileDataKpa);
+            try
+            {
+                CaseVolume1DataText_grH2O = string.Format("{0:0.00}", _calConfig?.calData.caseVolume1FileDataGrH2o);
+                CaseVolume2DataText_grH2O = string.Format("{0:0.00}", _calConfig?.calData.caseVolume2FileDataGrH2o);
+                ApparatusVolume1Text_grH2O = string.Format("{0:0.00}", _calConfig?.calData.ApparatusVolume1FileDataGrH2o);
+                ApparatusVolume2Text_grH2O = string.Format("{0:0.00}", _calConfig?.calData.ApparatusVolume2FileDataGrH2o);
+                Sensor1SlopeText_kPa = string.Format("{0:0.000}", _calConfig?.calData.Sensor1SlopeFileDataKpa);
+                Sensor2SlopeText_kPa = string.Format("{0:0.000}", _calConfig?.calData.Sensor2SlopeFileDataKpa);
+            }
+            catch (Exception)
+            {
+                // The calibration file could not be written
+                CalActionText = "Calibration not saved.";
+                CalActionTextForeground = "Red";
+            }
         }
 
         #region Case Volumes

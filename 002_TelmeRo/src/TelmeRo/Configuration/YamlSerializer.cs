@@ -9,19 +9,13 @@ namespace TelmeRo.Configuration
     {
         public static void WriteYaml(object objectGraph, string yamlFilePath)
         {
-            try
-            {
-                var serializer = new SerializerBuilder()
-                                     .WithNamingConvention(CamelCaseNamingConvention.Instance)
-                                     .Build();
+            var serializer = new SerializerBuilder()
+                                 .WithNamingConvention(CamelCaseNamingConvention.Instance)
+                                 .Build();
 
 
-                using var writer = File.CreateText(yamlFilePath);
-                serializer.Serialize(writer, objectGraph);
-            }
-            catch (Exception)
-            {
-            }
+            using var writer = File.CreateText(yamlFilePath);
+            serializer.Serialize(writer, objectGraph);
         }
 
         public static string SerializeYaml(object objectGraph)
