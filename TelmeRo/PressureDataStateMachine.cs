@@ -20,12 +20,12 @@ namespace TelmeRo
 
         public string CurrentPdStateName { get; set; }
 
-        public PressureDataStateMachine(SensorDataModel _pressureData, MainStateMachine _mainStateMachine)
+        public PressureDataStateMachine(SensorDataModel sensorDataModel, MainStateMachine mainStateMachine)
         {
             PRESSURE_DATA_SETTLING_COUNT = GetSettlingSampleCount(DEFAULT_SETTLING_TIME_SECONDS);
-            _sensorDataModel = _pressureData;
+            _sensorDataModel = sensorDataModel;
 
-            this._mainStateMachine = _mainStateMachine;
+            _mainStateMachine = mainStateMachine;
 
             _pdStateMachine = new StateMachine<PressureStates, PressureEvents>(PressureStates.WaitingForSensors);
             #region State Transitions
@@ -61,7 +61,7 @@ namespace TelmeRo
                 .OnEntry(() => SendStatusMessage("Wait"))
                 .InternalTransition(PressureEvents.evPressureDataUpdated, t =>
                 {
-                    _pressureData.ComputeDifferentialPressureVectorSlope();
+                    sensorDataModel.ComputeDifferentialPressureVectorSlope();
                     CheckForSteadyStatePressureLow();
                     SendCalibrationData();
                 })
@@ -81,13 +81,13 @@ namespace TelmeRo
                 .SubstateOf(PressureStates.Running)
                 .InitialTransition(PressureStates.Idle)
                 .OnEntry(() => ReportState("StoppedComputingDifferentialPressureOffset"))
-                .OnEntry(() => _pressureData.UpdateZeroDifferentialPressureSignal());
+                .OnEntry(() => sensorDataModel.UpdateZeroDifferentialPressureSignal());
 
             _pdStateMachine.Configure(PressureStates.Idle)
                 .SubstateOf(PressureStates.Ready)
                 .OnEntry(() => ReportState("Idle"))
-                .OnEntry(() => _pressureData.ResetMaxDifferentialPressureEstimate())
-                .OnEntry(() => _pressureData.pCount = 0)
+                .OnEntry(() => sensorDataModel.ResetMaxDifferentialPressureEstimate())
+                .OnEntry(() => sensorDataModel.pCount = 0)
                 .OnEntry(() => SendStatusMessage("Go"))
                 .PermitIf(PressureEvents.evPressureDataUpdated, PressureStates.FindingSteadyStatePressureHigh, IsDifferentialPressureAboveSearchPressureThreshold);
 
@@ -95,13 +95,13 @@ namespace TelmeRo
                 .SubstateOf(PressureStates.Ready)
                 .OnEntry(() => ReportState("FindingHighPressure"))
                 .OnEntry(() => ResetDataVectorSlope())
-                .OnEntry(() => _pressureData.pCount = 0)
+                .OnEntry(() => sensorDataModel.pCount = 0)
                 .OnEntry(() => SendStatusMessage("Meas"))
                 .PermitIf(PressureEvents.evFoundSteadyStatePressureHigh, PressureStates.FoundSteadyStatePressureHigh)
                 .InternalTransition(PressureEvents.evPressureDataUpdated, t =>
                 {
-                    _pressureData.pCount++;
-                    _pressureData.ComputeDifferentialPressureVectorSlope();
+                    sensorDataModel.pCount++;
+                    sensorDataModel.ComputeDifferentialPressureVectorSlope();
                     CheckForSteadyStatePressureHigh();
                     SendCalibrationData();
                 });
@@ -109,18 +109,18 @@ namespace TelmeRo
             _pdStateMachine.Configure(PressureStates.FoundSteadyStatePressureHigh)
                 .SubstateOf(PressureStates.Ready)
                 .OnEntry(() => ReportState("FoundHighPressure"))
-                .OnEntry(() => _pressureData.pCount = 0)
+                .OnEntry(() => sensorDataModel.pCount = 0)
                 .OnEntry(() => SendStatusMessage(""))
                 .Permit(PressureEvents.evPressureDataUpdated, PressureStates.CoolingDown);
 
             _pdStateMachine.Configure(PressureStates.CoolingDown)
                 .SubstateOf(PressureStates.Ready)
                 .OnEntry(() => ReportState("CoolingDown"))
-                .OnEntry(() => _pressureData.SetDifferentialPressureAtSteadyStateHigh())
+                .OnEntry(() => sensorDataModel.SetDifferentialPressureAtSteadyStateHigh())
                 .OnEntry(UpdateDifferentialPressureCalibrationData)
                 .OnEntry(() => FireEventHighPressureFound())
                 .OnEntry(() => SendStatusMessage("Next"))
-                .OnExit(() => _pressureData.pCount  = 0)
+                .OnExit(() => sensorDataModel.pCount  = 0)
                 .PermitIf(PressureEvents.evPressureDataUpdated, PressureStates.FindingZeroPressureSignal, IsDifferentialPressureBelowSearchPressureThreshold);
             #endregion
         }

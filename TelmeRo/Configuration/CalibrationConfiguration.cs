@@ -39,7 +39,7 @@ namespace TelmeRo.Configuration
         }
     }
 
-    public class CalibrationConfiguration : ICalibrationionManager
+    public class CalibrationConfiguration : ICalibrationManager
     {
         CalibrationReaderWriter _calReaderWriter;
 

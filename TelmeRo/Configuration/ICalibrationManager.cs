@@ -2,7 +2,7 @@ using System;
 
 namespace TelmeRo.Configuration
 {
-    public interface ICalibrationionManager
+    public interface ICalibrationManager
     {
         event EventHandler<ConfigurationChangedEventArgs>? ConfigurationChanged;
 

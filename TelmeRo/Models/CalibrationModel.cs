@@ -42,22 +42,22 @@ namespace TelmeRo.Models
                 return false;
             }
 
-            double apparatusVolume_grH20 = (v1_grH2O * (s0_VpV - s1_VpV) - v2_grH2O * (s0_VpV - s2_VpV)) / dS;
+            double apparatusVolume_grH2O = (v1_grH2O * (s0_VpV - s1_VpV) - v2_grH2O * (s0_VpV - s2_VpV)) / dS;
             double calSlope_Pa           = -(60.7 * atmosphericPressure_Pa * dS ) / dV;
 
-            if (double.IsNaN(apparatusVolume_grH20) || double.IsInfinity(apparatusVolume_grH20) ||
+            if (double.IsNaN(apparatusVolume_grH2O) || double.IsInfinity(apparatusVolume_grH2O) ||
                 double.IsNaN(calSlope_Pa) || double.IsInfinity(calSlope_Pa))
             {
                 return false;
             }
 
-            bool isApparatusVolumeInRange = apparatusVolume_grH20 >= 30 && apparatusVolume_grH20 <= 60;
+            bool isApparatusVolumeInRange = apparatusVolume_grH2O >= 30 && apparatusVolume_grH2O <= 60;
             bool isCalSlopeInRange = calSlope_Pa >= 90000.0 && calSlope_Pa <= 150000.0;
             bool isCalibrationOK = isApparatusVolumeInRange && isCalSlopeInRange;
        
             if (isCalibrationOK)
             { 
-                _apparatusVolume_grH2O = apparatusVolume_grH20;
+                _apparatusVolume_grH2O = apparatusVolume_grH2O;
                 _calSlope_Pa = calSlope_Pa;
             }
             

@@ -7,7 +7,7 @@ namespace TelmeRo.Models
     public class TemperatureSensor : INotifyPropertyChanged
     {
         public const int DATA_INTERVAL_TEMPERATURE_MS = 1000;
-        private const int OPEN_FHANNEL_TIMEOUT_MS = 5000;
+        private const int OPEN_CHANNEL_TIMEOUT_MS = 5000;
 
         private Phidget22.TemperatureSensor _temperatureSensor;
         private string _sensorName;
@@ -93,7 +93,7 @@ namespace TelmeRo.Models
         {
             try
             {
-                _temperatureSensor.Open(OPEN_FHANNEL_TIMEOUT_MS);
+                _temperatureSensor.Open(OPEN_CHANNEL_TIMEOUT_MS);
             }
             catch (Exception)
             {

@@ -58,13 +58,13 @@ namespace TelmeRo.ViewModels
 
         public void UpdateCollectionsComboBox(UserCollections userCollection)
         {
-            string ccommonSettingPath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\BisonCaseVolume\";
-            if (!Directory.Exists(ccommonSettingPath))
+            string commonSettingPath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\BisonCaseVolume\";
+            if (!Directory.Exists(commonSettingPath))
             {
-                Directory.CreateDirectory(ccommonSettingPath);
+                Directory.CreateDirectory(commonSettingPath);
             }
             
-            string listPath = ccommonSettingPath;
+            string listPath = commonSettingPath;
 
             switch (userCollection)
             {
