@@ -156,8 +156,8 @@ namespace TelmeRo
 
         private bool HasValidCalibrationConfiguration()
         {
-            return CalibrationConfiguration.ApparatusVolume1_grH2O >= 30 && CalibrationConfiguration.ApparatusVolume1_grH2O <= 60
-                && CalibrationConfiguration.ApparatusVolume2_grH2O >= 30 && CalibrationConfiguration.ApparatusVolume2_grH2O <= 60
+            return CalibrationConfiguration.ApparatusVolume1_grH2O >= Constants.MIN_APPARATUS_VOLUME_GRH2O && CalibrationConfiguration.ApparatusVolume1_grH2O <= Constants.MAX_APPARATUS_VOLUME_GRH2O
+                && CalibrationConfiguration.ApparatusVolume2_grH2O >= Constants.MIN_APPARATUS_VOLUME_GRH2O && CalibrationConfiguration.ApparatusVolume2_grH2O <= Constants.MAX_APPARATUS_VOLUME_GRH2O
                 && CalibrationConfiguration.Sensor1Slope_kPa >= 90 && CalibrationConfiguration.Sensor1Slope_kPa <= 150
                 && CalibrationConfiguration.Sensor2Slope_kPa >= 90 && CalibrationConfiguration.Sensor2Slope_kPa <= 150;
         }

@@ -177,15 +177,15 @@ namespace TelmeRo
             _sensorDataModel.ResetDifferentialPressureVectorSlope();
         }
 
-        public bool IsDifferentialPressureBelowUpperThreshold() { return _sensorDataModel.DifferentialPressure_Pa > 100; }
+        public bool IsDifferentialPressureBelowUpperThreshold() { return _sensorDataModel.DifferentialPressure_Pa > SensorDataModel.UPPER_DIFFERENTIAL_PRESSURE_THRESHOLD_PA; }
 
-        private int _settlingCount = 750;
+        private int _settlingCount = Constants.DEFAULT_PRESSURE_DATA_SETTLING_COUNT;
         private int _initialDataCount { get; set; }
         public bool IsFoundZeroDifferentialPressureSignal()
         {
             if (_initialDataCount > 20)
             {
-                return Math.Abs(_sensorDataModel.DifferentialPressure_Pa) < 0.5;
+                return Math.Abs(_sensorDataModel.DifferentialPressure_Pa) < SensorDataModel.LOWER_DIFFERENTIAL_PRESSURE_THRESHOLD_PA;
             }
             else
             {

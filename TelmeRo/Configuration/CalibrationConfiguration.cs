@@ -30,12 +30,12 @@ namespace TelmeRo.Configuration
 
         public void Reset()
         {
-            caseVolume1FileDataGrH2o = 30;
-            caseVolume2FileDataGrH2o = 55;
-            ApparatusVolume1FileDataGrH2o = 41;
-            ApparatusVolume2FileDataGrH2o = 41;
-            Sensor1SlopeFileDataKpa = 118;
-            Sensor2SlopeFileDataKpa = 118;
+            caseVolume1FileDataGrH2o = Constants.DEFAULT_CV1_GRH2O;
+            caseVolume2FileDataGrH2o = Constants.DEFAULT_CV2_GRH2O;
+            ApparatusVolume1FileDataGrH2o = Constants.DEFAULT_AV_GRH2O;
+            ApparatusVolume2FileDataGrH2o = Constants.DEFAULT_AV_GRH2O;
+            Sensor1SlopeFileDataKpa = Constants.DEFAULT_SS_KPA;
+            Sensor2SlopeFileDataKpa = Constants.DEFAULT_SS_KPA;
         }
     }
 

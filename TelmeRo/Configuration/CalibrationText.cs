@@ -150,7 +150,7 @@ namespace TelmeRo.Configuration
             {
                 double valueData;
                 // caseVolumeData is the typed string that is entered manually before the calibration is begun.
-                if (double.TryParse(value, out valueData) && valueData > 0.0 && valueData < 300.0)
+                if (double.TryParse(value, out valueData) && valueData > 0.0 && valueData < Constants.MAX_CASE_VOLUME_GRH2O)
                 {
                     _caseVolume1DataString_grH2O = value;
                     _calConfig.CaseVolumes1_grH2O = valueData;
@@ -175,7 +175,7 @@ namespace TelmeRo.Configuration
             {
                 double valueData;
                 // caseVolumeData is the typed string that is entered manually before the calibration is begun.
-                if (double.TryParse(value, out valueData) && valueData > 0.0 && valueData < 300.0)
+                if (double.TryParse(value, out valueData) && valueData > 0.0 && valueData < Constants.MAX_CASE_VOLUME_GRH2O)
                 {
                     _caseVolume2DataString_grH2O = value;
                     _calConfig.CaseVolumes2_grH2O = valueData;

@@ -76,7 +76,7 @@ namespace TelmeRo.InputDevices
             try
             {
                 voltageRatioInput.SensorValueChangeTrigger = 0;
-                voltageRatioInput.DataInterval = 50;
+                voltageRatioInput.DataInterval = Constants.DATA_INTERVAL_PRESSURE_MS;
             }
             catch (PhidgetException ex)
             {

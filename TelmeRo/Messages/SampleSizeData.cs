@@ -7,7 +7,7 @@ namespace TelmeRo.Messages
         public int SampleSize
         {
             get { return _sampleSize; }
-            set { _sampleSize = value > 0 ? value : 50; }
+            set { _sampleSize = value > 0 ? value : Constants.DEFAULT_SAMPLE_SIZE; }
         }
     }
 }

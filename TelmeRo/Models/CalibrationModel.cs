@@ -25,7 +25,7 @@ namespace TelmeRo.Models
         public CalibrationModel()
         {
             _calSlope_Pa = 118000.0;
-            _apparatusVolume_grH2O = 41.0;
+            _apparatusVolume_grH2O = Constants.DEFAULT_AV_GRH2O;
         }
 
         public bool ComputeCalibrationParameters(
@@ -43,7 +43,7 @@ namespace TelmeRo.Models
             }
 
             double apparatusVolume_grH2O = (v1_grH2O * (s0_VpV - s1_VpV) - v2_grH2O * (s0_VpV - s2_VpV)) / dS;
-            double calSlope_Pa           = -(60.7 * atmosphericPressure_Pa * dS ) / dV;
+            double calSlope_Pa           = -(Constants.DELTA_VOLUME_GRH2O * atmosphericPressure_Pa * dS ) / dV;
 
             if (double.IsNaN(apparatusVolume_grH2O) || double.IsInfinity(apparatusVolume_grH2O) ||
                 double.IsNaN(calSlope_Pa) || double.IsInfinity(calSlope_Pa))
@@ -51,8 +51,8 @@ namespace TelmeRo.Models
                 return false;
             }
 
-            bool isApparatusVolumeInRange = apparatusVolume_grH2O >= 30 && apparatusVolume_grH2O <= 60;
-            bool isCalSlopeInRange = calSlope_Pa >= 90000.0 && calSlope_Pa <= 150000.0;
+            bool isApparatusVolumeInRange = apparatusVolume_grH2O >= Constants.MIN_APPARATUS_VOLUME_GRH2O && apparatusVolume_grH2O <= Constants.MAX_APPARATUS_VOLUME_GRH2O;
+            bool isCalSlopeInRange = calSlope_Pa >= Constants.MIN_CAL_SLOPE_PA && calSlope_Pa <= Constants.MAX_CAL_SLOPE_PA;
             bool isCalibrationOK = isApparatusVolumeInRange && isCalSlopeInRange;
        
             if (isCalibrationOK)

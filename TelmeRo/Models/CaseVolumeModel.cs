@@ -57,8 +57,7 @@ namespace TelmeRo.Models
             double absolutePressure_Pa, 
             double differentialPressure_Pa)
         {
-            const double COEF_FF_to_Vol = 6.489084718606048e-8; // grH2O --> m3
-            ApparatusVolume_m3 = COEF_FF_to_Vol * 
+            ApparatusVolume_m3 = Constants.grH2O_2_m3 * 
                 (CalibrationConfiguration.ApparatusVolume1_grH2O + CalibrationConfiguration.ApparatusVolume2_grH2O) / 2.0;
 
             if (differentialPressure_Pa < 1.0)
@@ -70,7 +69,7 @@ namespace TelmeRo.Models
             double caseVolume_m3 = ((absolutePressure_Pa * DeltaVolume_m3) / differentialPressure_Pa) - ApparatusVolume_m3;
 
             // Convert case volume to grH20 (grains of water per cubic meter)
-            CaseVolume_grH2O = caseVolume_m3 * 1.5410493827160493e+7;
+            CaseVolume_grH2O = caseVolume_m3 * Constants.m3_2_grH2O;
 
             CaseVolumeDataList.Add(CaseVolume_grH2O);
 

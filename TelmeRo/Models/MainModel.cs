@@ -77,15 +77,15 @@ namespace TelmeRo.Models
                 // Sent sensor port number to each fsm
                 switch (message.Value.Port)
                 {
-                    case 0: // absolute sensor port
+                    case Constants.ABSOLUTE_PRESSURE_SENSOR_PORT: // absolute sensor port
                         _mainFsm.isAbsoluteSensorAttached = true;
                         break;
-                    case 1: // differential sensor port
+                    case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1: // differential sensor port
                         _mainFsm.isDifferentialSensorAttached = true;
                         _mainFsm.FireEventTick();
                         _pdFsm.FireEventTick();
                         break;
-                    case 2: // temperature sensor port
+                    case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_2: // temperature sensor port
                         _mainFsm.isDifferentialSensorAttached = true;
                         break;
                     default:

@@ -69,7 +69,7 @@ namespace TelmeRo.Models
             get
             {
                 _pressure_Pa = (_voltageRatio - Offset) * ScaleFactor;
-                Handler?.Invoke(string.Format("{0:0.00}", _pressure_Pa * 0.001));
+                Handler?.Invoke(string.Format("{0:0.00}", _pressure_Pa * Constants.pa2kPa));
 
                 return _pressure_Pa;
             }

@@ -58,20 +58,20 @@ namespace TelmeRo.Models
         {
             CalibrationConfiguration = (CalibrationConfiguration)Application.Current.Resources[@"CalibrationConfiguration"];
 
-            AbsolutePressureSensor = new PressureSensor(new VoltageRatioSensor("AbsolutePressureSensor", VoltageRatioSensorType.AbsolutePressureSensor, hubPort: 0))
+            AbsolutePressureSensor = new PressureSensor(new VoltageRatioSensor("AbsolutePressureSensor", VoltageRatioSensorType.AbsolutePressureSensor, hubPort: Constants.ABSOLUTE_PRESSURE_SENSOR_PORT))
             {
                 ScaleFactor = ABSOLUTE_PRESSURE_SENSOR_SCALE_FACTOR_PA,
                 Offset = ABSOLUTE_PRESSURE_SENSOR_OFFSET,
             };
 
-            DifferentialPressureSensor1 = new PressureSensor(new VoltageRatioSensor("DifferentialPressureSensor", VoltageRatioSensorType.DifferentialPressureSensor, hubPort: 1))
+            DifferentialPressureSensor1 = new PressureSensor(new VoltageRatioSensor("DifferentialPressureSensor", VoltageRatioSensorType.DifferentialPressureSensor, hubPort: Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1))
             {
-                ScaleFactor = CalibrationConfiguration.Sensor1Slope_kPa * 1000
+                ScaleFactor = CalibrationConfiguration.Sensor1Slope_kPa * Constants.kpa2Pa
             };
 
-            DifferentialPressureSensor2 = new PressureSensor(new VoltageRatioSensor("DifferentialPressureSensor", VoltageRatioSensorType.DifferentialPressureSensor, hubPort: 2))
+            DifferentialPressureSensor2 = new PressureSensor(new VoltageRatioSensor("DifferentialPressureSensor", VoltageRatioSensorType.DifferentialPressureSensor, hubPort: Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_2))
             {
-                ScaleFactor = CalibrationConfiguration.Sensor2Slope_kPa * 1000
+                ScaleFactor = CalibrationConfiguration.Sensor2Slope_kPa * Constants.kpa2Pa
             };
 
             PhidgetManager = new PhidgetManager
@@ -79,7 +79,7 @@ namespace TelmeRo.Models
                 Handler = new PhidgetManager.PhidgetManagerEventHandler(ManageSensors)
             };
 
-            TemperatureSensor = new TemperatureSensor("TemperatureSensor", 3);
+            TemperatureSensor = new TemperatureSensor("TemperatureSensor", Constants.TEMPERATURE_SENSOR_PORT);
 
             DifferentialPressureDataList = new List<DifferentialPressureData>();
             for (int i = 0; i < 2; i++)
@@ -96,22 +96,22 @@ namespace TelmeRo.Models
             {
                 switch (hubPort)
                 {
-                    case 0:
+                    case Constants.ABSOLUTE_PRESSURE_SENSOR_PORT:
                         AbsolutePressureSensor?.Open();
                         AbsolutePressureSensor.VoltageRatioSensor.Handler =
                             new VoltageRatioSensor.VoltageRatioUpdateHandler(ProcessPressureData);
                         break;
-                    case 1:
+                    case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1:
                         DifferentialPressureSensor1?.Open();
                         DifferentialPressureSensor1.VoltageRatioSensor.Handler =
                             new VoltageRatioSensor.VoltageRatioUpdateHandler(ProcessPressureData);
                         break;
-                    case 2:
+                    case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_2:
                         DifferentialPressureSensor2?.Open();
                         DifferentialPressureSensor2.VoltageRatioSensor.Handler =
                             new VoltageRatioSensor.VoltageRatioUpdateHandler(ProcessPressureData);
                         break;
-                    case 3:
+                    case Constants.TEMPERATURE_SENSOR_PORT:
                         TemperatureSensor?.Open();
                         break;
                 }
@@ -120,17 +120,17 @@ namespace TelmeRo.Models
             {
                 switch (hubPort)
                 {
-                    case 0:
+                    case Constants.ABSOLUTE_PRESSURE_SENSOR_PORT:
                         LastAbsolutePressureMeasurementUtc = null;
                         AbsolutePressureSensor.Close();
                         break;
-                    case 1:
+                    case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1:
                         DifferentialPressureSensor1.Close();
                         break;
-                    case 2:
+                    case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_2:
                         DifferentialPressureSensor2.Close();
                         break;
-                    case 3:
+                    case Constants.TEMPERATURE_SENSOR_PORT:
                         TemperatureSensor.Close();
                         break;
                 }
@@ -233,8 +233,8 @@ namespace TelmeRo.Models
             Messenger.Send(SensorCalibrationData);
 
             GetCalibrationWindowViewModel()?.UpdateDifferentialPressureData();
-            DifferentialPressureSensor1.ScaleFactor = CalibrationConfiguration.Sensor1Slope_kPa * 1000;
-            DifferentialPressureSensor2.ScaleFactor = CalibrationConfiguration.Sensor2Slope_kPa * 1000;
+            DifferentialPressureSensor1.ScaleFactor = CalibrationConfiguration.Sensor1Slope_kPa * Constants.kpa2Pa;
+            DifferentialPressureSensor2.ScaleFactor = CalibrationConfiguration.Sensor2Slope_kPa * Constants.kpa2Pa;
         }
 
         public void UpdateDifferentialPressureCalibrationData()
@@ -258,19 +258,19 @@ namespace TelmeRo.Models
 
             switch (sensorIndex)
             {
-                case 0:
+                case Constants.ABSOLUTE_PRESSURE_SENSOR_PORT:
                     LastAbsolutePressureMeasurementUtc = now;
                     AbsolutePressureSensor.VoltageRatio = data_VpV;
                     AbsolutePressure_Pa = AbsolutePressureSensor.Pressure_Pa;
                     break;
-                case 1:
+                case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1:
                     LastDifferentialPressureMeasurementUtc = now;
                     DifferentialPressureSensor1.VoltageRatio = data_VpV;
                     DifferentialPressureDataList?[sensorIndex - 1].AddData(DifferentialPressureSensor1.Pressure_Pa, data_VpV);
                     DifferentialPressure_Pa = (DifferentialPressureSensor1.Pressure_Pa + DifferentialPressure_Pa) / 2.0;
                     IsNewDifferentialPressureData = true;
                     break;
-                case 2:
+                case Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_2:
                     LastDifferentialPressureMeasurementUtc = now;
                     DifferentialPressureSensor2.VoltageRatio = data_VpV;
                     DifferentialPressureDataList?[sensorIndex - 1].AddData(DifferentialPressureSensor2.Pressure_Pa, data_VpV);
@@ -280,15 +280,15 @@ namespace TelmeRo.Models
                 default:
                     break;
             }
-            if (sensorIndex == 1 || sensorIndex == 2)
+            if (sensorIndex == Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1 || sensorIndex == Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_2)
             {
                 PressureData pressureData = new PressureData();
                 pressureData.Port = sensorIndex;
-                if (sensorIndex == 1)
-                    pressureData.PressureSensorEstimate_kPa = DifferentialPressureSensor1.Pressure_Pa * 0.001;
+                if (sensorIndex == Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1)
+                    pressureData.PressureSensorEstimate_kPa = DifferentialPressureSensor1.Pressure_Pa * Constants.pa2kPa;
                 else
-                    pressureData.PressureSensorEstimate_kPa = DifferentialPressureSensor2.Pressure_Pa * 0.001;
-                pressureData.PressureEstimate_kPa = DifferentialPressure_Pa * 0.001;
+                    pressureData.PressureSensorEstimate_kPa = DifferentialPressureSensor2.Pressure_Pa * Constants.pa2kPa;
+                pressureData.PressureEstimate_kPa = DifferentialPressure_Pa * Constants.pa2kPa;
                 PressureDataMessage pressureDataMessage = new PressureDataMessage(pressureData);
                 Messenger.Send(pressureDataMessage);
             }

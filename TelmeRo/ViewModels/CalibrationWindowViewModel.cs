@@ -145,13 +145,13 @@ namespace TelmeRo.ViewModels
                 {
                     try
                     {
-                        _caseVolumeModel.ApparatusVolume_m3 = 6.489084718606048e-08 * (_sensor1CalibrationModel.ApparatusVolume_grH2O + _sensor2CalibrationModel.ApparatusVolume_grH2O) / 2.0;
+                        _caseVolumeModel.ApparatusVolume_m3 = Constants.grH2O_2_m3 * (_sensor1CalibrationModel.ApparatusVolume_grH2O + _sensor2CalibrationModel.ApparatusVolume_grH2O) / 2.0;
 
                         CalibrationText.ApparatusVolume1Text_grH2O = string.Format("{0:0.00}", _sensor1CalibrationModel.ApparatusVolume_grH2O);
                         CalibrationText.ApparatusVolume2Text_grH2O = string.Format("{0:0.00}", _sensor2CalibrationModel.ApparatusVolume_grH2O);
 
-                        CalibrationText.Sensor1SlopeText_kPa = string.Format("{0:0.000}", (_sensor1CalibrationModel.CalSlope_Pa * 0.001));
-                        CalibrationText.Sensor2SlopeText_kPa = string.Format("{0:0.000}", (_sensor2CalibrationModel.CalSlope_Pa * 0.001));
+                        CalibrationText.Sensor1SlopeText_kPa = string.Format("{0:0.000}", (_sensor1CalibrationModel.CalSlope_Pa * Constants.pa2kPa));
+                        CalibrationText.Sensor2SlopeText_kPa = string.Format("{0:0.000}", (_sensor2CalibrationModel.CalSlope_Pa * Constants.pa2kPa));
                     }
                     catch (Exception)
                     {

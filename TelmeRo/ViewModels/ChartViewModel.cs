@@ -23,7 +23,7 @@ namespace TelmeRo.ViewModels
         private ScatterSeries _caseVolumeSeries;
         private LinearAxis _caseVolumeAxisX;
         private LinearAxis _caseVolumeAxisY;
-        private int _sampleSize = 50;
+        private int _sampleSize = Constants.DEFAULT_SAMPLE_SIZE;
         
         private static readonly OxyColor[] CaseVolumeSeriesPalette =
         {
@@ -71,7 +71,7 @@ namespace TelmeRo.ViewModels
             {
                 Position = AxisPosition.Bottom, // Add position of the X axis
                 Minimum = X_AXIS_LIMITS_OFFSET,
-                Maximum = _sampleSize + 0.5,
+                Maximum = _sampleSize + X_AXIS_LIMITS_OFFSET,
                 MajorGridlineStyle = LineStyle.Solid
             };
         
@@ -258,7 +258,7 @@ namespace TelmeRo.ViewModels
             };
 
             // Set up initial plot area with zero value
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < Constants.PRESSURE_CHART_DATA_COUNT; i++)
             {
                 _dpSensor1Series.Points.Add(new DataPoint(i, 0));
                 _dpSensor2Series.Points.Add(new DataPoint(i, 0));
@@ -289,7 +289,7 @@ namespace TelmeRo.ViewModels
                 int numPoints = _dpEstimateSeries.Points.Count;
                 for (int i = 0; i < numPoints - 1; i++)
                 {
-                    if (pressureData.Port == 1) 
+                    if (pressureData.Port == Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1) 
                     {
                         _dpSensor1Series.Points[i] = new DataPoint(_dpSensor1Series.Points[i].X, _dpSensor1Series.Points[i + 1].Y);
                         _dpEstimateSeries.Points[i] = new DataPoint(_dpEstimateSeries.Points[i].X, _dpEstimateSeries.Points[i + 1].Y);
@@ -301,7 +301,7 @@ namespace TelmeRo.ViewModels
                     
                 }
 
-                if (pressureData.Port == 1)
+                if (pressureData.Port == Constants.DIFFERENTIAL_PRESSURE_SENSOR_PORT_1)
                 {
                     _dpSensor1Series.Points[numPoints - 1] = new DataPoint(_dpSensor1Series.Points[numPoints-1].X, pressureData.PressureSensorEstimate_kPa);
                     _dpEstimateSeries.Points[numPoints - 1] = new DataPoint(_dpEstimateSeries.Points[numPoints-1].X, pressureData.PressureEstimate_kPa);
