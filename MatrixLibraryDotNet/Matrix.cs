@@ -1320,7 +1320,7 @@ namespace MatrixLibraryDotNet
                 {
                     for (int j = 0, loopTo1 = AcolSize - 1; j <= loopTo1; j++)
                     {
-                        if ((double)A[i, j] != (double)B[i, j])
+                        if (A[i, j] != B[i, j])
                         {
                             return false;
                         }

@@ -184,7 +184,7 @@ namespace TelmeRo
                     _mainStateMachine.Fire(MainEvents.evTick);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

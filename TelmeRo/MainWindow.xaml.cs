@@ -22,7 +22,7 @@ namespace TelmeRo
                 int fieldWidth = 3;
                 this.Title = "TelmeRo " + GetRunningVersion().ToString(fieldWidth);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

@@ -255,8 +255,7 @@ namespace TelmeRo
         }
         public void SendStatusMessage(string message)
         {
-            StatusMessages messageObj = new StatusMessages(message);
-            Messenger.Send(messageObj);
+            Messenger.Send(new StatusMessages(message));
         }
 
         #endregion

@@ -35,7 +35,7 @@ namespace TelmeRo.CaseCount
 
                 if (int.TryParse(value, out tcount) && (tcount > 0 && tcount <= 1000))
                 {
-                    this.CaseCount = Convert.ToInt32(tcount);
+                    this.CaseCount = tcount;
                     _caseCountNumberString = value;
                     OnPropertyChanged(nameof(CaseCountNumberText));
                 }

@@ -121,7 +121,7 @@ namespace TelmeRo.Configuration
                     throw new NullReferenceException("Calibration reader not instantiated.");
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 calData = new CalibrationData();
             }
@@ -129,9 +129,7 @@ namespace TelmeRo.Configuration
 
         protected virtual void OnConfigurationChanged(string name, object value, bool shouldSerialize = false)
         {
-            ConfigurationChangedEventArgs e = new ConfigurationChangedEventArgs(name, value);
-
-            ConfigurationChanged?.Invoke(this, e);
+            ConfigurationChanged?.Invoke(this, new ConfigurationChangedEventArgs(name, value));
             if (shouldSerialize)
             {
                 _calReaderWriter.WriteCalibrationData(calData);

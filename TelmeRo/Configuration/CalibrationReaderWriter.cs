@@ -19,10 +19,6 @@ namespace TelmeRo.Configuration
         {
             get
             {
-                if (this == null)
-                {
-                    return null;
-                }
                 return loadCalibration();
             }
         }
@@ -58,10 +54,9 @@ namespace TelmeRo.Configuration
                 }
 
                 // Read Calibration data into application memory
-                CalibrationData calibrationData = YamlDeserializer<CalibrationData>.DeserializeToClass(yamlFilePath);
-                return calibrationData;
+                return YamlDeserializer<CalibrationData>.DeserializeToClass(yamlFilePath);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

@@ -37,8 +37,8 @@ namespace TelmeRo.Configuration
             _sensorSignalDataText = new ObservableCollection<string>();
             for (int isens = 0; isens < NCAL; isens++)
             {
-                _sensorSignalDataText.Add((string.Format("{0:0.00}", 0)));
-                _sensorSignalDataText.Add((string.Format("{0:0.00}", 0)));
+                _sensorSignalDataText.Add(string.Format("{0:0.00}", 0));
+                _sensorSignalDataText.Add(string.Format("{0:0.00}", 0));
             }
         }
 
@@ -290,11 +290,6 @@ namespace TelmeRo.Configuration
         {
             get
             {
-                double[] min = new double[NCAL];
-                for (int iSens = 0; iSens < NCAL; iSens++)
-                {
-                    min[iSens] = System.Convert.ToDouble(_sensorSignalDataText[iSens]);
-                }      
                 return _sensorSignalDataText;
             }
             set

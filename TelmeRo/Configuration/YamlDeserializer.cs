@@ -18,10 +18,7 @@ namespace TelmeRo.Configuration
                                      .WithNamingConvention(CamelCaseNamingConvention.Instance)
                                      .Build();
 
-            var input = new StringReader(yaml);
-            T config = deserializer.Deserialize<T>(input);
-
-            return config;
+            return deserializer.Deserialize<T>(new StringReader(yaml));
         }
     }
 }

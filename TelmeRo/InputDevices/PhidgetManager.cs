@@ -33,8 +33,6 @@ namespace TelmeRo.InputDevices
 
         void Manager_Attach(object sender, ManagerAttachEventArgs e)
         {
-            Manager phidgetManager = (Manager)sender;
-
             try
             {
                 if (e.Channel.ChannelClass != ChannelClass.Hub)

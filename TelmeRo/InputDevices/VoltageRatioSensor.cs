@@ -60,9 +60,7 @@ namespace TelmeRo.InputDevices
                 _voltageRatioSensor.Detach += VoltageRatioInput_Detach;
                 _voltageRatioSensor.VoltageRatioChange += VoltageRatioInput_VoltageRatioChange;
             }
-            var clipData = (sensorType == VoltageRatioSensorType.DifferentialPressureSensor);
-
-            _dataFilter = new Filter(clipData);
+            _dataFilter = new Filter(sensorType == VoltageRatioSensorType.DifferentialPressureSensor);
         }
 
         public void Dispose()
@@ -78,7 +76,7 @@ namespace TelmeRo.InputDevices
                 voltageRatioInput.SensorValueChangeTrigger = 0;
                 voltageRatioInput.DataInterval = Constants.DATA_INTERVAL_PRESSURE_MS;
             }
-            catch (PhidgetException ex)
+            catch (PhidgetException)
             {
             }
         }
@@ -93,7 +91,7 @@ namespace TelmeRo.InputDevices
                 Handler?.Invoke(0, voltageRatioInput.HubPort);
                 voltageRatioInput.Close();
             }
-            catch (PhidgetException ex)
+            catch (PhidgetException)
             {
             }
 
@@ -112,9 +110,7 @@ namespace TelmeRo.InputDevices
                 VoltageRatio = VoltageRatioFiltered,
                 Port = _voltageRatioSensor.HubPort
             };
-            SensorDataMessage sensorDataMessage = new SensorDataMessage(sensorData);
-
-            Messenger.Send(sensorDataMessage);
+            Messenger.Send(new SensorDataMessage(sensorData));
         }
 
         public void Open()

@@ -77,8 +77,7 @@ namespace TelmeRo.Models
 
             Handler?.Invoke();
 
-            CaseVolumeDataMessage cv_mes = new CaseVolumeDataMessage(new CaseVolumeData(CaseVolumeDataList, Mean_grH2O));
-            Messenger.Send(cv_mes);
+            Messenger.Send(new CaseVolumeDataMessage(new CaseVolumeData(CaseVolumeDataList, Mean_grH2O)));
 
             IsEstimateReady = true;
         }
@@ -117,8 +116,7 @@ namespace TelmeRo.Models
                     double sum = 0.0;
                     foreach (var value in caseVolumeData)
                     {
-                        double tmp = Math.Pow((value - Mean_grH2O), 2);
-                        sum += tmp;
+                        sum += Math.Pow(value - Mean_grH2O, 2);
                     }
                     StandardDeviation_grH2O = Math.Sqrt(sum / (caseVolumeData.Count - 1));
                 }
@@ -176,8 +174,7 @@ namespace TelmeRo.Models
                 IsEstimateReady = false;
             }
 
-            CaseVolumeDataMessage cv_mes = new CaseVolumeDataMessage(new CaseVolumeData(CaseVolumeDataList, Mean_grH2O));
-            Messenger.Send(cv_mes);
+            Messenger.Send(new CaseVolumeDataMessage(new CaseVolumeData(CaseVolumeDataList, Mean_grH2O)));
         }
     }
 }

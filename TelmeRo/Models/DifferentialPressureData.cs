@@ -29,11 +29,10 @@ namespace TelmeRo.Models
 
             for (int index = 0;index < NUM_DIFF_PRESSURE_MEASUREMENTS;index++)
             {
-                leastSquaresMatrix[index,0] = (double)index;
+                leastSquaresMatrix[index,0] = index;
                 leastSquaresMatrix[index,1] = 1.0;
             }
-            Matrix dummy = leastSquaresMatrix.transpose() * leastSquaresMatrix;
-            pseudoInverseMatrix = dummy.inverse() * leastSquaresMatrix.transpose();
+            pseudoInverseMatrix = (leastSquaresMatrix.transpose() * leastSquaresMatrix).inverse() * leastSquaresMatrix.transpose();
         }
 
         public void AddData(double data_Pa, double data_VpV)

@@ -289,8 +289,7 @@ namespace TelmeRo.Models
                 else
                     pressureData.PressureSensorEstimate_kPa = DifferentialPressureSensor2.Pressure_Pa * Constants.pa2kPa;
                 pressureData.PressureEstimate_kPa = DifferentialPressure_Pa * Constants.pa2kPa;
-                PressureDataMessage pressureDataMessage = new PressureDataMessage(pressureData);
-                Messenger.Send(pressureDataMessage);
+                Messenger.Send(new PressureDataMessage(pressureData));
             }
         }
 

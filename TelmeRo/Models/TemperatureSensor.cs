@@ -55,7 +55,7 @@ namespace TelmeRo.Models
             {
                 attached.DataInterval = TemperatureSensor.DATA_INTERVAL_TEMPERATURE_MS;
             }
-            catch (PhidgetException ex)
+            catch (PhidgetException)
             {
                 return;
             }
@@ -72,12 +72,12 @@ namespace TelmeRo.Models
                     Handler?.Invoke("Detached");
                     detached.Close();
                 }
-                catch (PhidgetException ex)
+                catch (PhidgetException)
                 {
                     return;
                 }                
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return;
             }

@@ -21,9 +21,7 @@ namespace TelmeRo.ViewModels
 
         public void SendCaseCountMessage()
         {
-            SampleSizeData data = new SampleSizeData() { SampleSize = CaseCountText.CaseCount };
-            SampleSizeMessage message = new SampleSizeMessage(data);
-            Messenger.Send(message);
+            Messenger.Send(new SampleSizeMessage(new SampleSizeData() { SampleSize = CaseCountText.CaseCount }));
         }
         public void ActivateStatusMessageEvent()
         {

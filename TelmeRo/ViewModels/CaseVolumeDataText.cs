@@ -37,8 +37,7 @@ namespace TelmeRo.ViewModels
 
         public void ReceiveSampleSize(SampleSizeMessage message)
         {
-            SampleSizeData data = message.Value;
-            this.SampleSize = data.SampleSize;
+            this.SampleSize = message.Value.SampleSize;
         }
 
 

@@ -122,8 +122,7 @@ namespace TelmeRo.ViewModels
         }
         public void ReceiveSampleSize(SampleSizeMessage message)
         {
-            SampleSizeData sampleSizeData = message.Value;
-            _sampleSize = sampleSizeData.SampleSize;
+            _sampleSize = message.Value.SampleSize;
             _caseVolumeAxisX.Maximum = _sampleSize + X_AXIS_LIMITS_OFFSET;
             CaseVolumePlotModel.InvalidatePlot(true);
         }
@@ -211,8 +210,7 @@ namespace TelmeRo.ViewModels
                     for (int k = 0; k < seriesCount; k++)
                     {
                         int dataIndex = startIndex + k;
-                        ScatterPoint scatterPoint = new ScatterPoint(k + 1, caseVolumeData.CaseVolumeList_grH2O[dataIndex]);
-                        _caseVolumeSeriesList[i].Points.Add(scatterPoint);
+                        _caseVolumeSeriesList[i].Points.Add(new ScatterPoint(k + 1, caseVolumeData.CaseVolumeList_grH2O[dataIndex]));
                     }
                 }
 
