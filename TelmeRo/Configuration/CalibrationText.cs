@@ -15,15 +15,15 @@ namespace TelmeRo.Configuration
     /// </summary>
     public class CalibrationText : ObservableRecipient, INotifyPropertyChanged
     {
-        public bool _CalibrationComplete { get; set; }
-        public bool _CalibrationSuccess { get; set; }
+        public bool CalibrationComplete { get; set; }
+        public bool CalibrationSuccess { get; set; }
         private const int NCAL = 2; // Two sets of points are used to calibrate
         ObservableCollection<string> _sensorSignalDataText;
         private CalibrationConfiguration _calConfig;
 
         public CalibrationText(CalibrationConfiguration calConfig)
         {
-            _CalibrationComplete = false;
+            CalibrationComplete = false;
 
             _calConfig = calConfig;
             UpdateDisplayAndFileData();
@@ -258,7 +258,7 @@ namespace TelmeRo.Configuration
         /// <param name="message"></param>
         public void ReceiveStatusMessage(StatusMessages message)
         {
-            if (!_CalibrationComplete)
+            if (!CalibrationComplete)
             {
                 if (string.Compare(message.Message.Text, "Go") == 0)
                 {

@@ -37,8 +37,8 @@ namespace TelmeRo.ViewModels
             CalibrationConfiguration = (CalibrationConfiguration)System.Windows.Application.Current.Resources["CalibrationConfiguration"];
 
             CalibrationText = new CalibrationText(CalibrationConfiguration);
-            CalibrationText._CalibrationComplete = false;
-            CalibrationText._CalibrationSuccess = false;
+            CalibrationText.CalibrationComplete = false;
+            CalibrationText.CalibrationSuccess = false;
 
             _sensor1CalibrationModel = new CalibrationModel();
             _sensor2CalibrationModel = new CalibrationModel();
@@ -91,7 +91,7 @@ namespace TelmeRo.ViewModels
 
         public void UpdateCalibrationData()
         {
-            CalibrationText._CalibrationSuccess = false;
+            CalibrationText.CalibrationSuccess = false;
             // For the first case
             if (_caseCount == 0 && _repCount == 0)
             {
@@ -136,12 +136,12 @@ namespace TelmeRo.ViewModels
                 _sensor1CalibrationModel.Case2PressureSignal_VpV /= NUM_REPS;
                 _sensor2CalibrationModel.Case2PressureSignal_VpV /= NUM_REPS;
 
-                CalibrationText._CalibrationSuccess = _sensor1CalibrationModel.ComputeCalibrationParameters(CalibrationConfiguration.CaseVolumes1_grH2O, CalibrationConfiguration.CaseVolumes2_grH2O, 
+                CalibrationText.CalibrationSuccess = _sensor1CalibrationModel.ComputeCalibrationParameters(CalibrationConfiguration.CaseVolumes1_grH2O, CalibrationConfiguration.CaseVolumes2_grH2O, 
                                                                                                      _sensor1CalibrationModel.ZeroPressureSignal_VpV, _sensor1CalibrationModel.Case1PressureSignal_VpV, _sensor1CalibrationModel.Case2PressureSignal_VpV,
                                                                                                      SensorDataModel.AbsolutePressure_Pa) ;
-                CalibrationText._CalibrationSuccess &= _sensor2CalibrationModel.ComputeCalibrationParameters(CalibrationConfiguration.CaseVolumes1_grH2O, CalibrationConfiguration.CaseVolumes2_grH2O, 
+                CalibrationText.CalibrationSuccess &= _sensor2CalibrationModel.ComputeCalibrationParameters(CalibrationConfiguration.CaseVolumes1_grH2O, CalibrationConfiguration.CaseVolumes2_grH2O, 
                                                                                                        _sensor2CalibrationModel.ZeroPressureSignal_VpV, _sensor2CalibrationModel.Case1PressureSignal_VpV, _sensor2CalibrationModel.Case2PressureSignal_VpV, SensorDataModel.AbsolutePressure_Pa);
-                if (CalibrationText._CalibrationSuccess)
+                if (CalibrationText.CalibrationSuccess)
                 {
                     try
                     {
@@ -156,13 +156,13 @@ namespace TelmeRo.ViewModels
                     catch (Exception)
                     {
                         // The calibration file could not be written: it keeps the old values
-                        CalibrationText._CalibrationSuccess = false;
+                        CalibrationText.CalibrationSuccess = false;
                     }
                 }
 
-                CalibrationText._CalibrationComplete = true;
+                CalibrationText.CalibrationComplete = true;
 
-                if (CalibrationText._CalibrationSuccess)
+                if (CalibrationText.CalibrationSuccess)
                 {
                     CalibrationText.CalActionText = "Calibration Complete.";
                     CalibrationText.CalActionTextForeground = "Green";
